@@ -168,7 +168,8 @@ namespace EvvaRo.Utilities.EasyRegistry
                 string parentname = name.Substring(0, i);
                 string subname = name.Substring(i + 1);
                 RegistryKey parentkey = Open(hive, parentname, true);
-                parentkey.CreateSubKey(subname);
+                parentkey.CreateSubKey(subname).Close();
+                parentkey.Close();
                 // Reopened from the hive so the caller's writable flag applies to the returned
                 // key.
                 key = hive.OpenSubKey(name, writable);
