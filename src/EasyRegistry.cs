@@ -68,8 +68,7 @@ namespace EvvaRo.Utilities.EasyRegistry
             // Throws after Dispose or Close, because the key is null by then.
             if (key == null || name == null)
                 throw new ArgumentNullException();
-            object value = key.GetValue(name);
-            return value;
+            return key.GetValue(name);
         }
 
         public object GetValue(string name, object defaultValue)
